@@ -1,0 +1,8 @@
+using Contracts.Services;
+
+namespace SC_Cash.Services
+{
+	public class CardDataService : ICardDataService
+	{
+	}
+}
