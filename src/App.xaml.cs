@@ -1,8 +1,20 @@
+using System;
 using System.Globalization;
+using System.IO;
 using System.Threading;
 using System.Windows;
+using Contracts.Contents;
+using Contracts.ContentServices.Authentication;
+using Contracts.ContentServices.AutoBallCard;
+using Contracts.ContentServices.Blacklist;
+using Contracts.ContentServices.CardBack;
+using Contracts.ContentServices.Cash;
+using Contracts.ContentServices.CustomerBase;
+using Contracts.ContentServices.Import;
+using Contracts.ContentServices.Statistics;
 using Contracts.Controllers;
 using Contracts.Regions;
+using Contracts.Repositories;
 using Contracts.Services;
 using Microsoft.Extensions.DependencyInjection;
 using PCSC;
@@ -44,6 +56,17 @@ namespace SC_Cash
 				.AddSingleton<ITerminalService, TerminalService>()
 				.AddSingleton<ICardDataService, CardDataService>()
 				.AddSingleton<MainWindowViewModel>()
+				.AddSingleton<ISettingRepository>(new SettingRepository(Path.Combine(AppContext.BaseDirectory, "settings.json")))
+				.AddSingleton<IAuthenticationService, AuthenticationService>()
+				.AddTransient<ILoginViewModel, LoginViewModel>()
+				.AddTransient<ICashViewModel, CashViewModel>()
+				.AddTransient<ICardBackViewModel, CardBackViewModel>()
+				.AddTransient<IBlacklistViewModel, BlacklistViewModel>()
+				.AddTransient<ICustomerBaseViewModel, CustomerBaseViewModel>()
+				.AddTransient<IAutoBallCardViewModel, AutoBallCardViewModel>()
+				.AddTransient<IDataImportMenuViewModel, DataImportMenuViewModel>()
+				.AddTransient<IStatisticViewModel, StatisticViewModel>()
+				.AddTransient<ISettingsMenuViewModel, SettingsMenuViewModel>()
 				.BuildServiceProvider();
 			var window = new MainWindow();
 			var regionManager = serviceProvider.GetRequiredService<IRegionManager>();

@@ -45,6 +45,8 @@ namespace Contracts.ContentServices.Authentication
 	public interface IAuthenticationService
 	{
 		User CurrentUser { get; }
+		void LogInStandardUser();
+		bool LogIn(string password);
 	}
 }
 
