@@ -226,9 +226,9 @@ namespace SC_Cash.ViewModels
 			WindowState = WindowState.Normal;
 			var region = regionManager.Regions[KnownRegionNames.MainContentRegion];
 			ViewsHelper.DeactivateActiveViews(region);
-			// An existing settings view is reactivated and reused instead of being added a second
-			// time.
-			if (ViewsHelper.TryActivateViewModel<ISettingsMenuViewModel>(region)) return;
+			// For an admin, an existing settings view is reactivated and reused instead of being
+			// added a second time.
+			if (authenticationService.CurrentUser.Role is AdminRole && ViewsHelper.TryActivateViewModel<ISettingsMenuViewModel>(region)) return;
 			var viewModel = containerProvider.Resolve<ISettingsMenuViewModel>();
 			var scopedRegionManager = region.Add(viewModel.View);
 			// A non-admin user gets the settings view added but kept inactive. A login view is
@@ -336,12 +336,18 @@ namespace SC_Cash.ViewModels
 			ICardDataService cardDataService)
 		{
 			terminalService = appController.TerminalService;
+			this.eventAggregator = eventAggregator;
+			this.regionManager = regionManager;
+			this.containerProvider = containerProvider;
+			this.dialogService = dialogService;
+			this.appController = appController;
+			this.logger = logger;
+			this.deviceMonitorFactory = deviceMonitorFactory;
 			Readers = new ReactiveCollection<string>().AddTo(disposables);
 			EventHistory = new ReactiveCollection<MonitorEvent>().AddTo(disposables);
 			RefreshReaderListCommand = new ReactiveCommand().AddTo(disposables);
 			ClearEventListCommand = new ReactiveCommand().AddTo(disposables);
-			// The device monitor is subscribed before the logger field is assigned further down.
-			// Any event it raises from here on is described and logged at debug level, and errors
+			// Any event the device monitor raises is described and logged at debug level, and errors
 			// go to OnError.
 			subscriptionDeviceMonitor = deviceMonitorFactory
 				.CreateObservable(SCardScope.System)
@@ -363,8 +369,7 @@ namespace SC_Cash.ViewModels
 				.Subscribe()
 				.AddTo(disposables);
 			// Listing readers can fail, for example when no smart card context can be established.
-			// The parameter logger is used here because the field is not yet assigned, and startup
-			// continues with an empty reader list.
+			// Startup continues with an empty reader list.
 			try
 			{
 				RefreshReaderListCommand.Execute();
@@ -373,14 +378,6 @@ namespace SC_Cash.ViewModels
 			{
 				logger.Log(exception.Message, Category.Exception, Priority.High);
 			}
-			ReaderName = terminalService.CurrentTerminal;
-			this.eventAggregator = eventAggregator;
-			this.regionManager = regionManager;
-			this.containerProvider = containerProvider;
-			this.dialogService = dialogService;
-			this.appController = appController;
-			this.logger = logger;
-			this.deviceMonitorFactory = deviceMonitorFactory;
 			SoftwareVersion = this.appController.SoftwareVersion;
 			LicenseKey = this.appController.LicenseKey;
 			this.eventAggregator.GetEvent<LoginActiveEvent>().Subscribe(() =>
@@ -405,6 +402,7 @@ namespace SC_Cash.ViewModels
 				LicenseKey = this.appController.LicenseKey;
 			}));
 			var result = terminalService.IntializeReader();
+			ReaderName = terminalService.CurrentTerminal;
 			this.eventAggregator.GetEvent<RefreshReaderListEvent>()
 				.Subscribe(() => RefreshReaderListCommand.Execute());
 			this.eventAggregator.GetEvent<WLanServerEvent>().Subscribe(StartWlanServer);
@@ -596,6 +594,7 @@ namespace SC_Cash.ViewModels
 			}
 			subscription = monitorFactory
 				.CreateObservable(SCardScope.System, readerNames)
+				.Do(ev => EventHistory.AddOnScheduler(ev))
 				.Do(ev => GetEvents(ev))
 				.Subscribe(
 					_ => { },
