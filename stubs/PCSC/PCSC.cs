@@ -9,7 +9,7 @@ using PCSC.Reactive.Events;
 
 namespace PCSC
 {
-	public enum SCardScope { User, Terminal, System }
+	public enum SCardScope { System }
 
 	public interface ISCardContext : IDisposable
 	{
