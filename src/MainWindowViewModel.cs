@@ -155,6 +155,7 @@ namespace SC_Cash.ViewModels
 			WindowState = WindowState.Normal;
 			var region = regionManager.Regions[KnownRegionNames.MainContentRegion];
 			ViewsHelper.DeactivateActiveViews(region);
+			if (ViewsHelper.TryActivateViewModel<IDataImportMenuViewModel>(region)) return;
 			var viewModel = containerProvider.Resolve<IDataImportMenuViewModel>();
 			var scopedRegionManager = region.Add(viewModel.View);
 			region.Activate(viewModel.View);
@@ -191,6 +192,7 @@ namespace SC_Cash.ViewModels
 			RefreshReaderListCommand.Execute();
 			var region = regionManager.Regions[KnownRegionNames.MainContentRegion];
 			ViewsHelper.DeactivateActiveViews(region);
+			if (ViewsHelper.TryActivateViewModel<IAutoBallCardViewModel>(region)) return;
 			var viewModel = containerProvider.Resolve<IAutoBallCardViewModel>();
 			var scopedRegionManager = region.Add(viewModel.View);
 			region.Activate(viewModel.View);
@@ -201,6 +203,11 @@ namespace SC_Cash.ViewModels
 		{
 			var region = regionManager.Regions[KnownRegionNames.MainContentRegion];
 			ViewsHelper.DeactivateActiveViews(region);
+			if (ViewsHelper.TryActivateViewModel<Contracts.ContentServices.Statistics.IStatisticViewModel>(region))
+			{
+				WindowState = WindowState.Maximized;
+				return;
+			}
 			var viewModel = containerProvider.Resolve<Contracts.ContentServices.Statistics.IStatisticViewModel>();
 			var scopedRegionManager = region.Add(viewModel.View);
 			region.Activate(viewModel.View);
@@ -216,6 +223,7 @@ namespace SC_Cash.ViewModels
 			RefreshReaderListCommand.Execute();
 			var region = regionManager.Regions[KnownRegionNames.MainContentRegion];
 			ViewsHelper.DeactivateActiveViews(region);
+			if (ViewsHelper.TryActivateViewModel<IBlacklistViewModel>(region)) return;
 			var viewModel = containerProvider.Resolve<IBlacklistViewModel>();
 			var scopedRegionManager = region.Add(viewModel.View);
 			region.Activate(viewModel.View);
@@ -279,6 +287,7 @@ namespace SC_Cash.ViewModels
 			RefreshReaderListCommand.Execute();
 			var region = regionManager.Regions[KnownRegionNames.MainContentRegion];
 			ViewsHelper.DeactivateActiveViews(region);
+			if (ViewsHelper.TryActivateViewModel<ICardBackViewModel>(region)) return;
 			var viewModel = containerProvider.Resolve<ICardBackViewModel>();
 			var scopedRegionManager = region.Add(viewModel.View);
 			region.Activate(viewModel.View);
@@ -357,11 +366,13 @@ namespace SC_Cash.ViewModels
 					_ => { },
 					OnError);
 			// Each refresh lists readers, replaces the displayed list and rebuilds the card
-			// monitor, in that order.
+			// monitor, in that order. A failed refresh is logged, and the next one runs again.
 			RefreshReaderListCommand
 				.Select(_ => GetReaderNames(contextFactory))
 				.Do(UpdateReaderList)
 				.Do(readerNames => SubscribeToReaderEvents(monitorFactory, readerNames))
+				.Do(_ => { }, exception => logger.Log(exception.Message, Category.Exception, Priority.High))
+				.Retry()
 				.Subscribe()
 				.AddTo(disposables);
 			ClearEventListCommand
@@ -612,18 +623,18 @@ namespace SC_Cash.ViewModels
 					break;
 				case CardRemoved:
 					// The aggregator event is published first, then the view model currently
-					// registered as active on the controller is told. Whatever is active at that
+					// registered as active on the controller, if any, is told. Whatever is active at that
 					// moment receives the card, not the module that was active when the card was
 					// inserted.
 					eventAggregator.GetEvent<CardEjectedEvent>().Publish();
 					viewModel = appController.ActiveViewModel;
-					viewModel.CardRemoved();
+					viewModel?.CardRemoved();
 					Log($"Card removed");
 					break;
 				case CardInserted:
 					eventAggregator.GetEvent<CardAttachedEvent>().Publish();
 					viewModel = appController.ActiveViewModel;
-					viewModel.CardInserted();
+					viewModel?.CardInserted();
 					Log($"Card inserted");
 					break;
 				case MonitorInitialized _:
