@@ -50,8 +50,7 @@ namespace SC_Cash.ViewModels
 		private IDisposable subscription;
 		[DllImport("User32", EntryPoint = "ShowWindow")]
 		private static extern int ShowWindow(int hwnd, int nCmdShow);
-		const int SW_MINIMIZED = 2;
-		int hWnd;
+		const int SW_SHOWMINIMIZED = 2;
 		public WindowState WindowState
 		{
 			get { return windowState; }
@@ -173,8 +172,7 @@ namespace SC_Cash.ViewModels
 					var result = Process.GetProcessesByName("SystemCard");
 					foreach (var process in result)
 					{
-						hWnd = (int)process.MainWindowHandle;
-						ShowWindow(hWnd, SW_MINIMIZED);
+						ShowWindow((int)process.MainWindowHandle, SW_SHOWMINIMIZED);
 					}
 					break;
 				case WindowState.Maximized:
